@@ -5,8 +5,6 @@ using Microsoft.Win32;
 using HidLibrary;
 using System.Numerics;
 
-using Microsoft.Graphics.Canvas;
-using Microsoft.Graphics.Canvas.UI.Xaml;
 using System.Text.Json;
 using Windows.Security.Cryptography.Core;
 using Microsoft.UI.Xaml;

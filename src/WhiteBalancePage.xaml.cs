@@ -1,11 +1,9 @@
-using CommunityToolkit.WinUI.UI.Controls;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;
 using System;
 using System.Drawing;
 using System.Linq;
-using UvcLib;
 using Size = System.Drawing.Size;
 
 namespace Gui

@@ -90,6 +90,9 @@ namespace Gui
         {
             App.Log("BasicControlsPage::BrightnessSlider_ValueChanged(sender, e)");
 
+            if (AreCameraControlsLocked)
+                return;
+
             UvcLib.Brightness = e.NewValue;
         }
 

@@ -152,7 +152,7 @@ public sealed partial class ResizableRectangle : UserControl
                     {
                         try
                         {
-                            grid.Height -= delta;
+                            Height -= delta;
                         }
                         catch (ArgumentException)
                         {

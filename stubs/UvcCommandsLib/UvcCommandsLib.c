@@ -1,8 +1,9 @@
 /*
  * Stand-in for the camera maker's native library UvcCommandsLib.dll, which src/UvcLib.cs calls.
  * The camera is a device and is not rebuilt here: this plain stand-in camera keeps what it is sent
- * and hands it back, so the program and the tests can run without one. It does not know the
- * camera's password, so SetPassword refuses every password.
+ * and hands it back, so the program and the tests can run without one. Like the camera, it hands
+ * the three white-balance gains back high byte first, the reverse of the order they are sent in.
+ * It does not know the camera's password, so SetPassword refuses every password.
  */
 #include <string.h>
 
@@ -98,7 +99,11 @@ EXPORT SAFEARRAY *GetPropertyExtended(int id)
     double *data;
     if (array != NULL && SUCCEEDED(SafeArrayAccessData(array, (void **)&data)))
     {
-        memcpy(data, current.extended[id], length * sizeof(double));
+        if (id >= 23 && id <= 25) /* RedGain, GreenGain, BlueGain: the kept values, reversed */
+            for (int i = 0; i < length; i++)
+                data[i] = current.extended[id][length - 1 - i];
+        else
+            memcpy(data, current.extended[id], length * sizeof(double));
         SafeArrayUnaccessData(array);
     }
     return array;

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Windows.Graphics.Imaging;
 using Windows.Media.Capture;
 using Windows.Media.Capture.Frames;
@@ -60,16 +61,16 @@ public sealed partial class Camera : UserControl
         Singleton = this;
     }
     
-    private void Camera_Loaded(object sender, RoutedEventArgs e)
+    private async void Camera_Loaded(object sender, RoutedEventArgs e)
     {
         App.Log("Camera::Camera_Loaded(sender, e)");
         Camera_Loaded();
 
         try
         {
-            // Retries every 100 ms until the library reports success. A missing native DLL stops
-            // the loop and shows a dialog instead.
-            while (!UvcLib.Initialize()) { Thread.Sleep(100); }
+            // Retries every 100 ms until the library reports success, without blocking the UI
+            // thread. A missing native DLL stops the loop and shows a dialog instead.
+            while (!UvcLib.Initialize()) { await Task.Delay(100); }
         }
         catch (DllNotFoundException ex)
         {
@@ -94,11 +95,11 @@ public sealed partial class Camera : UserControl
         App.Log("Camera::Camera_Loaded()");
         IReadOnlyList<MediaFrameSourceGroup> allGroups = await MediaFrameSourceGroup.FindAllAsync();
 
-        // Retries every 100 ms until a group with the expected display name appears. Thread.Sleep
-        // blocks the calling thread during each wait.
+        // Retries every 100 ms until a group with the expected display name appears. The wait is
+        // awaited, so the UI thread stays free.
         if (allGroups.Where(x => x.DisplayName == "Videology PixelHD").Count() == 0)
         {
-            Thread.Sleep(100);
+            await Task.Delay(100);
             Camera_Loaded();
             return;
         }
@@ -149,6 +150,9 @@ public sealed partial class Camera : UserControl
         }
 
         MediaFrameSourceGroup = allGroups.Where(x => x.DisplayName == "Videology PixelHD").First();
+        // The failed capture and its reader are released before the new ones take the device.
+        MediaFrameReader?.Dispose();
+        sender.Dispose();
         MediaCapture = new MediaCapture();
         MediaCapture.Failed += Reconnect;
         await MediaCapture.InitializeAsync(new MediaCaptureInitializationSettings()
@@ -170,7 +174,10 @@ public sealed partial class Camera : UserControl
 
     private void Camera_Unloaded(object sender, RoutedEventArgs e)
     {
-        MediaFrameReader.FrameArrived -= FrameReader_FrameArrived;
+        // The reader is null when the control unloads before the camera was set up.
+        if (MediaFrameReader != null) MediaFrameReader.FrameArrived -= FrameReader_FrameArrived;
+        MediaFrameReader?.Dispose();
+        MediaCapture?.Dispose();
     }
     /// <summary>
     /// Raised on a frame-reader thread, so UI work is queued to the DispatcherQueue.

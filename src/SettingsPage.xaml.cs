@@ -116,7 +116,7 @@ namespace Gui
                 Arguments = $"\"{file.Path}\"",
                 UseShellExecute = true
             };
-            var process = new Process() { StartInfo = startInfo };
+            using var process = new Process() { StartInfo = startInfo };
             bool ret = process.Start();
             // The updater is not awaited; only whether it started is logged.
             App.Log($"SettingsPage::FirmwareUpdateButton_Clicked(sender, RoutedEventArgs e) - process.Start() = {ret}");

@@ -42,7 +42,7 @@ namespace Gui
         public static extern int SetRegister(int address, int value);
 
         [DllImport("UvcCommandsLib.dll")]
-        private static extern bool SetPassword(StringBuilder address);
+        private static extern bool SetPassword(StringBuilder password);
         /// <summary>
         /// Wraps the password in a StringBuilder so the native side receives a character buffer.
         /// The result reports whether the device accepted it.
@@ -171,27 +171,27 @@ namespace Gui
             // Only the first element of the returned array is used. An empty array throws
             // IndexOutOfRangeException.
             get => GetPropertyExtended(ExtendedVideoProperty.NoiseReduction)[0];
-            set => SetPropertyExtended(ExtendedVideoProperty.NoiseReduction, new double[] { Convert.ToDouble(value) });
+            set => SetPropertyExtended(ExtendedVideoProperty.NoiseReduction, new double[] { value });
         }
         public static double DeadPixelCorrection
         {
             get => GetPropertyExtended(ExtendedVideoProperty.DeadPixelCorrection)[0];
-            set => SetPropertyExtended(ExtendedVideoProperty.DeadPixelCorrection, new double[] { Convert.ToDouble(value) });
+            set => SetPropertyExtended(ExtendedVideoProperty.DeadPixelCorrection, new double[] { value });
         }
         public static double LowLightGamma
         {
             get => GetPropertyExtended(ExtendedVideoProperty.LowLightGamma)[0];
-            set => SetPropertyExtended(ExtendedVideoProperty.LowLightGamma, new double[] { Convert.ToDouble(value) });
+            set => SetPropertyExtended(ExtendedVideoProperty.LowLightGamma, new double[] { value });
         }
         public static double LowLightGammaBlackCorrection
         {
             get => GetPropertyExtended(ExtendedVideoProperty.LowLightGammaBlackCorrection)[0];
-            set => SetPropertyExtended(ExtendedVideoProperty.LowLightGammaBlackCorrection, new double[] { Convert.ToDouble(value) });
+            set => SetPropertyExtended(ExtendedVideoProperty.LowLightGammaBlackCorrection, new double[] { value });
         }
         public static double SharpnessEdgeThreshold
         {
             get => GetPropertyExtended(ExtendedVideoProperty.SharpnessEdgeThreshold)[0];
-            set => SetPropertyExtended(ExtendedVideoProperty.SharpnessEdgeThreshold, new double[] { Convert.ToDouble(value) });
+            set => SetPropertyExtended(ExtendedVideoProperty.SharpnessEdgeThreshold, new double[] { value });
         }
         public static bool IsSharpnessEdgeOn
         {
@@ -202,12 +202,12 @@ namespace Gui
         public static double GammaBrightLight
         {
             get => GetPropertyExtended(ExtendedVideoProperty.GammaBrightLight)[0];
-            set => SetPropertyExtended(ExtendedVideoProperty.GammaBrightLight, new double[] { Convert.ToDouble(value) });
+            set => SetPropertyExtended(ExtendedVideoProperty.GammaBrightLight, new double[] { value });
         }
         public static double GammaBlackCorrection
         {
             get => GetPropertyExtended(ExtendedVideoProperty.GammaBlackCorrection)[0];
-            set => SetPropertyExtended(ExtendedVideoProperty.GammaBlackCorrection, new double[] { Convert.ToDouble(value) });
+            set => SetPropertyExtended(ExtendedVideoProperty.GammaBlackCorrection, new double[] { value });
         }
         public static Rectangle BacklightCompensationRegion
         {
@@ -330,7 +330,7 @@ namespace Gui
             {
                 // Maps the device's numeric mode codes 0 to 4 to display names. Any other code
                 // returns an empty string rather than throwing.
-                get { switch (GetPropertyExtended(ExtendedVideoProperty.WhiteBalanceMode)[0]) { case 0: return ("Auto"); case 1: return ("Manual"); case 2: return ("Push to white"); case 3: return ("Push to white set"); case 4: return ("Push to white manual"); default: return ""; } }
+                get { switch (GetPropertyExtended(ExtendedVideoProperty.WhiteBalanceMode)[0]) { case 0: return "Auto"; case 1: return "Manual"; case 2: return "Push to white"; case 3: return "Push to white set"; case 4: return "Push to white manual"; default: return ""; } }
                 // The accepted names must match the getter's strings exactly, including case. Any
                 // other string returns without calling the device, so the mode is left unchanged.
                 set
@@ -344,7 +344,7 @@ namespace Gui
                         case "Push to white set": wbVal = 3; break;
                         case "Push to white manual": wbVal = 4; break;
                         default: return;
-                    };
+                    }
                     SetPropertyExtended(ExtendedVideoProperty.WhiteBalanceMode, new double[] { wbVal });
                 }
             }
@@ -354,11 +354,11 @@ namespace Gui
                 {
                     // The device returns the gain as two values, high byte first. Each value is
                     // narrowed to a byte, so anything above 255 loses its upper bits.
-                    var mu4 = GetPropertyExtended(ExtendedVideoProperty.RedGain).Select(Convert.ToUInt16).ToArray();
+                    var values = GetPropertyExtended(ExtendedVideoProperty.RedGain).Select(Convert.ToUInt16).ToArray();
                     // BitConverter reads its first byte as the low byte on little-endian Windows,
                     // so the pair is reversed before decoding. For example, {1, 44} becomes 0x012C
                     // = 300. The result is signed, so 0x8000 and above come back negative.
-                    return Convert.ToDouble(BitConverter.ToInt16(new byte[] { (byte)mu4[1], (byte)mu4[0] }));
+                    return BitConverter.ToInt16(new byte[] { (byte)values[1], (byte)values[0] });
                 }
                 set
                 {
@@ -366,7 +366,7 @@ namespace Gui
                     // above 65535. For example, 300 becomes bytes {44, 1}, which are sent in that
                     // order.
                     byte[] bytes = BitConverter.GetBytes(Convert.ToUInt16(value));
-                    SetPropertyExtended(ExtendedVideoProperty.RedGain, new double[] { Convert.ToDouble(bytes[0]), Convert.ToDouble(bytes[1]) });
+                    SetPropertyExtended(ExtendedVideoProperty.RedGain, new double[] { bytes[0], bytes[1] });
                 }
             }
             public static double GreenGain
@@ -374,14 +374,14 @@ namespace Gui
                 get
                 {
                     // Same two-value, high-byte-first layout as RedGain.
-                    var mu4 = GetPropertyExtended(ExtendedVideoProperty.GreenGain).Select(Convert.ToUInt16).ToArray();
-                    return Convert.ToDouble(BitConverter.ToInt16(new byte[] { (byte)mu4[1], (byte)mu4[0] }));
+                    var values = GetPropertyExtended(ExtendedVideoProperty.GreenGain).Select(Convert.ToUInt16).ToArray();
+                    return BitConverter.ToInt16(new byte[] { (byte)values[1], (byte)values[0] });
                 }
                 set
                 {
                     // Same rounding, range and byte order as RedGain.
                     byte[] bytes = BitConverter.GetBytes(Convert.ToUInt16(value));
-                    SetPropertyExtended(ExtendedVideoProperty.GreenGain, new double[] { Convert.ToDouble(bytes[0]), Convert.ToDouble(bytes[1]) });
+                    SetPropertyExtended(ExtendedVideoProperty.GreenGain, new double[] { bytes[0], bytes[1] });
                 }
             }
             public static double BlueGain
@@ -389,25 +389,25 @@ namespace Gui
                 get
                 {
                     // Same two-value, high-byte-first layout as RedGain.
-                    var mu4 = GetPropertyExtended(ExtendedVideoProperty.BlueGain).Select(Convert.ToUInt16).ToArray();
-                    return Convert.ToDouble(BitConverter.ToInt16(new byte[] { (byte)mu4[1], (byte)mu4[0] }));
+                    var values = GetPropertyExtended(ExtendedVideoProperty.BlueGain).Select(Convert.ToUInt16).ToArray();
+                    return BitConverter.ToInt16(new byte[] { (byte)values[1], (byte)values[0] });
                 }
                 set
                 {
                     // Same rounding, range and byte order as RedGain.
                     byte[] bytes = BitConverter.GetBytes(Convert.ToUInt16(value));
-                    SetPropertyExtended(ExtendedVideoProperty.BlueGain, new double[] { Convert.ToDouble(bytes[0]), Convert.ToDouble(bytes[1]) });
+                    SetPropertyExtended(ExtendedVideoProperty.BlueGain, new double[] { bytes[0], bytes[1] });
                 }
             }
             public static double Speed
             {
                 get => GetPropertyExtended(ExtendedVideoProperty.WhiteBalanceSpeed)[0];
-                set => SetPropertyExtended(ExtendedVideoProperty.WhiteBalanceSpeed, new double[] { Convert.ToDouble(value) });
+                set => SetPropertyExtended(ExtendedVideoProperty.WhiteBalanceSpeed, new double[] { value });
             }
             public static double Deadzone
             {
                 get => GetPropertyExtended(ExtendedVideoProperty.WhiteBalanceDeadzone)[0];
-                set => SetPropertyExtended(ExtendedVideoProperty.WhiteBalanceDeadzone, new double[] { Convert.ToDouble(value) });
+                set => SetPropertyExtended(ExtendedVideoProperty.WhiteBalanceDeadzone, new double[] { value });
             }
         }
 
@@ -425,7 +425,7 @@ namespace Gui
             public static double RedRatio
             {
                 get => GetPropertyExtended(ExtendedVideoProperty.LensShadingRedRatio)[0];
-                set => SetPropertyExtended(ExtendedVideoProperty.LensShadingRedRatio, new double[] { Convert.ToDouble(value) });
+                set => SetPropertyExtended(ExtendedVideoProperty.LensShadingRedRatio, new double[] { value });
             }
             /// <summary>
             /// Carries two green ratios in device order, Item1 first.
@@ -439,12 +439,12 @@ namespace Gui
             public static double BlueRatio
             {
                 get => GetPropertyExtended(ExtendedVideoProperty.LensShadingBlueRatio)[0];
-                set => SetPropertyExtended(ExtendedVideoProperty.LensShadingBlueRatio, new double[] { Convert.ToDouble(value) });
+                set => SetPropertyExtended(ExtendedVideoProperty.LensShadingBlueRatio, new double[] { value });
             }
             public static double Scale
             {
                 get => GetPropertyExtended(ExtendedVideoProperty.LensShadingScale)[0];
-                set => SetPropertyExtended(ExtendedVideoProperty.LensShadingScale, new double[] { Convert.ToDouble(value) });
+                set => SetPropertyExtended(ExtendedVideoProperty.LensShadingScale, new double[] { value });
             }
             public static Point Position
             {

@@ -27,7 +27,7 @@ public sealed partial class Camera : UserControl
     /// This event has the same name as the inherited FrameworkElement.Loaded. It is raised on the
     /// first rendered picture, not when the control is added to the tree.
     /// </summary>
-    public event ConnectedEventHandler Loaded;
+    public event LoadedEventHandler Loaded;
     
     public event ConnectedEventHandler Connected;
     

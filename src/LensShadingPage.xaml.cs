@@ -34,7 +34,7 @@ namespace Gui
             lensShadingEnabledPanel.FindChildren().Where(i => i.GetType() == typeof(SeparatedSlider)).ToList().ForEach(i => (i as SeparatedSlider).IsEnabled = (sender as ToggleSwitch).IsOn);
 
             // Show crosshair only while lens shading is on
-            (((App.Current as App)?.Window as MainWindow).Crosshair as UIElement).Visibility = (sender as ToggleSwitch).IsOn ? Visibility.Visible : Visibility.Collapsed;
+            ((App.Current as App)?.Window as MainWindow).Crosshair.Visibility = (sender as ToggleSwitch).IsOn ? Visibility.Visible : Visibility.Collapsed;
 
             AreCameraControlsLocked = false;
         }
@@ -49,7 +49,7 @@ namespace Gui
             lensShadingEnabledPanel.FindChildren().Where(i => i.GetType() == typeof(SeparatedSlider)).ToList().ForEach(i => (i as SeparatedSlider).IsEnabled = (sender as ToggleSwitch).IsOn);
 
             // Show crosshair only while lens shading is on
-            (((App.Current as App)?.Window as MainWindow).Crosshair as UIElement).Visibility = (sender as ToggleSwitch).IsOn ? Visibility.Visible : Visibility.Collapsed;
+            ((App.Current as App)?.Window as MainWindow).Crosshair.Visibility = (sender as ToggleSwitch).IsOn ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private void RedRatioSlider_Loaded(object sender, RoutedEventArgs e)

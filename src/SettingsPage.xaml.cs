@@ -30,43 +30,42 @@ namespace Gui
         public SettingsPage()
         {
             this.InitializeComponent();
-            
-            Camera cam = Camera.Singleton;
+
             // The camera stays hidden while this page is shown; Unloaded makes it visible again.
-            cam.Visibility = Visibility.Collapsed;
+            Camera.Singleton.Visibility = Visibility.Collapsed;
         }
         private void CameraModelText_Loaded(object sender, RoutedEventArgs e)
         {
             int vendorId = 0x1BBD;
             int[] productIds = { 0x024C };
-            HidDevice[] al = HidDevices.Enumerate(vendorId, productIds).ToArray();
+            HidDevice[] devices = HidDevices.Enumerate(vendorId, productIds).ToArray();
             // With no matching device the label keeps only its prefix; only the first match is
             // read.
-            if (al.Length == 0)
+            if (devices.Length == 0)
                 return;
-            HidDevice dev = al[0];
+            HidDevice dev = devices[0];
             cameraModel.Text += GetProductString(dev);
         }
         private static string GetProductString(HidDevice d)
         {
             d.ReadProduct(out byte[] data);
-            string type = "";
+            string product = "";
             foreach (byte datum in data)
             {
                 // Each nonzero byte becomes one char; zero bytes are skipped.
                 if (datum > 0)
-                    type += (char)datum;
+                    product += (char)datum;
             }
-            return type;
+            return product;
         }
         private void SerialNumberText_Loaded(object sender, RoutedEventArgs e)
         {
             int vendorId = 0x1BBD;
             int[] productIds = { 0x024C };
-            HidDevice[] al = HidDevices.Enumerate(vendorId, productIds).ToArray();
-            if (al.Length == 0)
+            HidDevice[] devices = HidDevices.Enumerate(vendorId, productIds).ToArray();
+            if (devices.Length == 0)
                 return;
-            HidDevice dev = al[0];
+            HidDevice dev = devices[0];
 
             dev.ReadSerialNumber(out byte[] data);
             // Zero bytes are dropped so they never reach the displayed text.
@@ -80,10 +79,10 @@ namespace Gui
         {
             int vendorId = 0x1BBD;
             int[] productIds = { 0x024C };
-            HidDevice[] al = HidDevices.Enumerate(vendorId, productIds).ToArray();
-            if (al.Length == 0)
+            HidDevice[] devices = HidDevices.Enumerate(vendorId, productIds).ToArray();
+            if (devices.Length == 0)
                 return;
-            HidDevice dev = al[0];
+            HidDevice dev = devices[0];
             // Attributes.Version counts hundredths, e.g. 123 shows as "1.23". Invariant culture
             // keeps the dot as separator on every locale.
             version.Text += (0.01 * dev.Attributes.Version).ToString("0.00",
@@ -135,8 +134,7 @@ namespace Gui
         }
         private void Unloaded(object sender, RoutedEventArgs e)
         {
-            Camera cam = Camera.Singleton;
-            cam.Visibility = Visibility.Visible;
+            Camera.Singleton.Visibility = Visibility.Visible;
         }
     }
 }

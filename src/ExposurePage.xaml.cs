@@ -189,7 +189,7 @@ namespace Gui {
         /// </summary>
         private void ShutterSpeedSlider_Loaded(object sender, RoutedEventArgs e) {
             AreControlsLocked = true;
-            (((sender as Slider).Parent) as StackPanel).Visibility = fineExposure.IsOn ? Visibility.Collapsed : Visibility.Visible;
+            ((sender as Slider).Parent as StackPanel).Visibility = fineExposure.IsOn ? Visibility.Collapsed : Visibility.Visible;
             // Under the lock, the ValueChanged raised here sends nothing and leaves the label
             // untouched, so the next line fills it in.
             shutterSpeedSlider.Value = Exposure.ShutterSpeed;

@@ -57,7 +57,7 @@ namespace Gui {
             AreCameraControlsLocked = true;
             (sender as ToggleSwitch).IsOn = UvcLib.IsSharpnessEdgeOn;
             // Records the state as read from UvcLib, after the assignment.
-            App.Log("ExtraControlsPage::SharpnessEdgeCheckbox_Loaded(sender, e) - IsOn = " + ((sender as ToggleSwitch).IsOn).ToString());
+            App.Log("ExtraControlsPage::SharpnessEdgeCheckbox_Loaded(sender, e) - IsOn = " + (sender as ToggleSwitch).IsOn.ToString());
             AreCameraControlsLocked = false;
         }
         /// <summary>
@@ -73,7 +73,7 @@ namespace Gui {
             // Goes straight to UvcLib with no confirmation step.
             UvcLib.IsSharpnessEdgeOn = (sender as ToggleSwitch).IsOn;
             // Reached only for user changes, after the write to UvcLib.
-            App.Log("ExtraControlsPage::SharpnessEdgeCheckbox_Toggled(sender, e) - IsOn = " + ((sender as ToggleSwitch).IsOn).ToString());
+            App.Log("ExtraControlsPage::SharpnessEdgeCheckbox_Toggled(sender, e) - IsOn = " + (sender as ToggleSwitch).IsOn.ToString());
         }
 
 
